@@ -129,6 +129,8 @@ public class GameController : MonoBehaviour, LevelInfo
 			
 			Instantiate(m_helpPrefab,m_helpPrefab.transform.position,m_helpPrefab.transform.rotation);
 		}
+
+		WorkOnBackgroundSounds();
 	}
 
 	void Update()
