@@ -274,6 +274,48 @@ public class GameTests {
 		Assert.Equal(13, Boxes().Count);
 	}
 
+	// Lets the next row drop and land.
+	void NextRow() {
+		int drops = Out.Count(line => line == "sound: BringDown");
+		while(Out.Count(line => line == "sound: BringDown") == drops) Do("wait 0.1");
+		Do("wait 1");
+	}
+
+	void Tap(string material) {
+		Do("click " + Boxes().First(box => box.renderer.material.name == material).name, "wait 1");
+	}
+
+	// A box's name moves with it: a group some of whose boxes fell into their cells is cleared whole.
+	// Green falls into the red cells; the pool (first in, first out) brings red's boxes back to the thirteenth row, green.
+	[Fact]
+	public void AGroupWhoseBoxesFellIntoTheirCellsIsClearedWhole() {
+		Start();
+		GameController game = EnterGame(0);
+		game.m_durationForNewRow = 4f;
+		game.m_durationForSpecialPower = 1000f;
+		while(!Out.Contains("sound: Electric")) {
+			NextRow();
+			Tap(Boxes().Any(box => box.renderer.material.name == "LightningBox") ? "LightningBox" : "RedBox");
+		}
+		Tap("RedBox");
+		Assert.Empty(Boxes());
+		NextRow();
+		game.m_minType = game.m_maxType = 1;
+		NextRow();
+		game.m_minType = game.m_maxType = 2;
+		Tap("RedBox");
+		for(int i = 0; i < 12; i++) {
+			NextRow();
+			Tap("BlueBox");
+		}
+		game.m_minType = game.m_maxType = 1;
+		int score = int.Parse(Text("Score"));
+		NextRow();
+		Tap("GreenBox");
+		Assert.Equal(score + 196, int.Parse(Text("Score")));
+		Assert.Empty(Boxes());
+	}
+
 	[Fact]
 	public void ANewScoreTakesItsRankAndTheTableStaysAtTen() {
 		Application.persistentDataPath = m_folder;

@@ -592,6 +592,7 @@ public class GameController : MonoBehaviour, LevelInfo
 						m_tempEmptyBoxes.RemoveAt(0);
 						emptyBox.m_boxGO = box.m_boxGO;
 						emptyBox.m_type = box.m_type;
+						emptyBox.m_name = box.m_name;
 						box.m_boxGO = null;
 						m_tempEmptyBoxes.Add(box);
 						
@@ -668,6 +669,7 @@ public class GameController : MonoBehaviour, LevelInfo
 						if(box2.m_boxGO != null)
 						{
 							box2.m_type = box1.m_type;
+							box2.m_name = box1.m_name;
 							box2.m_animationStartTime = Time.time;
 							box2.m_journeyLength = Vector3.Distance(box2.m_boxGO.transform.position,box2.m_position);
 							m_eliminatingAnimatingBoxes.Add(box2);
