@@ -206,6 +206,7 @@ public class GameTests {
 		Do("click FullScreenAdCloseButton", "wait 0.2");
 		Assert.Equal(new[] { "icon1.png", "icon2.png", "icon3.png" }, new[] { Look("AppImage1"), Look("AppImage2"), Look("AppImage3") });
 		Assert.Equal(new[] { "Sudoku", "Super Space..", "Marble Maze..", "" }, new[] { 1, 2, 3, 4 }.Select(i => Text("AppTitle" + i)));
+		Assert.Null(Find("AppImage4"));
 		Do("click AppImage2");
 		Assert.Equal("open URL: " + Links["icon2.png"], Out.Last());
 	}

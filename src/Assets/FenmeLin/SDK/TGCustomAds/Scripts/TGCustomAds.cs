@@ -77,8 +77,8 @@ public class TGCustomAds : MonoBehaviour {
 		}
 		
 		TGAdsBarController adsBar = (TGAdsBarController)FindObjectOfType(typeof(TGAdsBarController));
-		if(adsBar != null && adsBar.m_bVisible && m_appsWithIcon.Count > 0) {
-			adsBar.SetIconsVisible(true);
+		if(adsBar != null && adsBar.m_bVisible) {
+			adsBar.UpdateAds();
 		}
 		GetComponent<TGChartboost>().Initialize();
 		if(m_fullScreenApp != null) {
