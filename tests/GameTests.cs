@@ -100,12 +100,22 @@ public class GameTests {
 	[Fact]
 	public void TappingAGroupClearsItAndScoresTheSquareOfItsSize() {
 		Start();
-		EnterGame(0);
+		GameController game = EnterGame(0);
 		Do("wait 3");
 		Assert.Equal(7, Boxes().Count);
 		Do("click Box3", "wait 3");
 		Assert.Empty(Boxes());
 		Assert.Equal("49", Text("Score"));
+		// A tap while a row falls (here from high above) is ignored: the boxes it would clear or move stay until the row lands.
+		game.m_durationForSpecialPower = 1000f;
+		NextRow();
+		Tap("LightningBox");
+		game.m_minType = game.m_maxType = 1;
+		game.m_startYPosition = 40f;
+		RowFalls();
+		Do("click " + Boxes().First(box => box.renderer.material.name == "RedBox").name, "wait 3");
+		Assert.Equal(13, Boxes().Count);
+		Assert.Equal("50", Text("Score"));
 	}
 
 	[Fact]
@@ -275,10 +285,15 @@ public class GameTests {
 		Assert.Equal(13, Boxes().Count);
 	}
 
-	// Lets the next row drop and land.
-	void NextRow() {
+	// Waits till the next row starts to fall.
+	void RowFalls() {
 		int drops = Out.Count(line => line == "sound: BringDown");
 		while(Out.Count(line => line == "sound: BringDown") == drops) Do("wait 0.1");
+	}
+
+	// Lets the next row drop and land.
+	void NextRow() {
+		RowFalls();
 		Do("wait 1");
 	}
 

@@ -193,6 +193,8 @@ public class GameController : MonoBehaviour, LevelInfo
 
 	IEnumerator DropANewRow()
 	{
+		m_bAnimating = true;
+
 		ArrayList animatingBoxes = new ArrayList();
 
 		int specialPowerIndex = -1;
@@ -262,6 +264,8 @@ public class GameController : MonoBehaviour, LevelInfo
 			
 			yield return new WaitForSeconds(0.02f);
 		}
+
+		m_bAnimating = false;
 
 		// Check whether we have anything in the second last row
 		// if there is something there, we dont have time,
