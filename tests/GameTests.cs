@@ -113,7 +113,8 @@ public class GameTests {
 		game.m_minType = game.m_maxType = 1;
 		game.m_startYPosition = 40f;
 		RowFalls();
-		Do("click " + Boxes().First(box => box.renderer.material.name == "RedBox").name, "wait 3");
+		Tap("RedBox");
+		Do("wait 2");
 		Assert.Equal(13, Boxes().Count);
 		Assert.Equal("50", Text("Score"));
 	}
