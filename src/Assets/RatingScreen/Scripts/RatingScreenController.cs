@@ -28,8 +28,7 @@ public class RatingScreenController : MonoBehaviour {
 		m_customAds = (tgCustomAdsGO == null) ? null : tgCustomAdsGO.GetComponent<TGCustomAds>();
 		
 		for(int i = 0 ; i < m_AppGOs.Length ; ++i) {
-			RatingScreenFeaturedApp aelem = m_AppGOs[i];
-			m_AppGOsRandom.Add(aelem);
+			m_AppGOsRandom.Add(m_AppGOs[i]);
 		}
 		for(int i = 0 ; i < m_AppGOsRandom.Count ; ++i) {
 			RatingScreenFeaturedApp aelem = m_AppGOsRandom[i];
@@ -190,8 +189,7 @@ public class RatingScreenController : MonoBehaviour {
 						if(m_AppGOs[i].gameObject.name == hit.transform.name) {
 							TGApp app = (TGApp)m_appInfos[i];
 							if(app.m_applink != null) {
-								string applinkToOpen = app.m_applink;
-								Utilities.OpenURL(applinkToOpen);
+								Utilities.OpenURL(app.m_applink);
 							}
 							break;
 						}

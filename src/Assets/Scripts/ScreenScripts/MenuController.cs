@@ -17,7 +17,7 @@ public class MenuController : MonoBehaviour
 	void Start()
 	{
 		GameObject tgCustomAds = GameObject.FindGameObjectWithTag("TGCustomAds");
-      	m_customAds = (tgCustomAds == null)? null:(tgCustomAds.GetComponent<TGCustomAds>() as TGCustomAds);
+      	m_customAds = (tgCustomAds == null)? null:tgCustomAds.GetComponent<TGCustomAds>();
 		if(m_customAds != null)
 		{
 			m_customAds.SetDelegate(gameObject);

@@ -47,8 +47,7 @@ public class TGAdTicker : MonoBehaviour {
 					if(hit.transform.tag == "TGAdTicker") {
 						if(m_currentApp != null) {
 							if(m_currentApp.m_applink != null) {
-								string applinkToOpen = m_currentApp.m_applink;
-								Utilities.OpenURL(applinkToOpen);							
+								Utilities.OpenURL(m_currentApp.m_applink);							
 							}
 						}
 					}
