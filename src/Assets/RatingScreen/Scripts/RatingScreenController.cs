@@ -31,9 +31,9 @@ public class RatingScreenController : MonoBehaviour {
 			m_AppGOsRandom.Add(m_AppGOs[i]);
 		}
 		for(int i = 0 ; i < m_AppGOsRandom.Count ; ++i) {
-			RatingScreenFeaturedApp aelem = m_AppGOsRandom[i];
-			aelem.m_appTitle.text = string.Empty;
-			aelem.m_appDescription.text = string.Empty;
+			RatingScreenFeaturedApp featuredApp = m_AppGOsRandom[i];
+			featuredApp.m_appTitle.text = string.Empty;
+			featuredApp.m_appDescription.text = string.Empty;
 			m_allButtonImages.Add(0);
 			TGApp app = new TGApp();
 			m_appInfos.Add(app);
@@ -49,27 +49,27 @@ public class RatingScreenController : MonoBehaviour {
 			m_dialogUX.transform.position = new Vector3(m_dialogUX.transform.position.x, m_dialogUX.transform.position.y+3.5f, m_dialogUX.transform.position.z);
 		}
 		else { // otherwise pick a random app to show
-			ArrayList kTemp = new ArrayList();
+			ArrayList appsToPick = new ArrayList();
 			
 			// Add all the apps from tgCustomAds
 			for(int i = 0 ; i < m_customAds.m_appsWithIcon.Count ; ++i) {
-				kTemp.Add(m_customAds.m_appsWithIcon[i]);
+				appsToPick.Add(m_customAds.m_appsWithIcon[i]);
 			}
-			ArrayList kTemp2 = new ArrayList();
+			ArrayList shuffledApps = new ArrayList();
 			
-			// Randomly pick from kTemp and add it to kTemp2			
-			while(kTemp.Count > 0) {
-				int nRandom = TGUnityUtilities.RandomNumber(0, kTemp.Count-1);
-				kTemp2.Add(kTemp[nRandom]);
-				kTemp.RemoveAt(nRandom);
+			// Randomly pick from appsToPick and add it to shuffledApps			
+			while(appsToPick.Count > 0) {
+				int nRandom = TGUnityUtilities.RandomNumber(0, appsToPick.Count-1);
+				shuffledApps.Add(appsToPick[nRandom]);
+				appsToPick.RemoveAt(nRandom);
 			}
 			
 			// Start to update our ads component
 			int lastElemIndex = (m_customAds.m_appsWithIcon.Count > m_AppGOsRandom.Count) ? m_AppGOsRandom.Count : m_customAds.m_appsWithIcon.Count;
 			
 			int counter = -1;
-			for(int i = 0 ; i < kTemp2.Count ; ++i) {
-				TGApp elem = (TGApp)kTemp2[i];
+			for(int i = 0 ; i < shuffledApps.Count ; ++i) {
+				TGApp elem = (TGApp)shuffledApps[i];
 				
 				++counter;
 				if(counter >= lastElemIndex) {
