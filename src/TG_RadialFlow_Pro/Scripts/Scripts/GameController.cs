@@ -223,7 +223,7 @@ public class GameController : MonoBehaviour, LevelInfo
 
 						int randomType = TGUnityUtilities.RandomNumber(m_minType,m_maxType);
 						if(specialPowerIndex == col)
-							randomType = 5;
+							randomType = (int)BoxType.kBoxType6;
 
 						box.m_boxGO.renderer.material = m_boxMaterials[randomType];
 						box.m_type = (BoxType)randomType;
